@@ -1,0 +1,11 @@
+namespace Obnerel.Gameplay
+{
+    /// <summary>
+    /// Chooses between global up and the character's own up axis.
+    /// </summary>
+    public enum UpMode
+    {
+        WorldUp,
+        LocalUp
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Slide 
+{
+    /// <summary>
+    /// Background for the slide.
+    /// </summary>
+    public CanvasGroup bg; 
+    public int length; 
+}
