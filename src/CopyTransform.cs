@@ -1,9 +1,19 @@
 using UnityEngine;
 
+/// <summary>
+/// World copies global position and rotation; Local copies values relative to the parent.
+/// </summary>
 public enum CopyTransformSpace
 {
     Local,
     World
+}
+
+public enum CopyTransformUpdateMethod
+{
+    Update,
+    FixedUpdate,
+    LateUpdate
 }
 
 /// <summary>

@@ -253,9 +253,9 @@ namespace Obnerel.Gameplay
                 {
                     // While smoking, cigarette Id 3 doubles the damage.
                     var added = damageReceiver.AddDamage(damage * Sword.damageMultiplier * (IsSmoking && Cigarette.Id == 3 ? 2 : 1), true, out var parried);
-                    // Default-material targets take damage but produce no particle, sound or
+                    // None-material targets take damage but produce no particle, sound or
                     // impulse. Effects need AddDamage to return true, so blocked hits get none.
-                    if (damageReceiver.Material != DamageRecieverMaterial.Default)
+                    if (damageReceiver.Material != DamageRecieverMaterial.None)
                     {
                         if (added)
                         {
@@ -300,7 +300,7 @@ namespace Obnerel.Gameplay
                 }
             }
 
-            // Also plays when every target blocked or was Default material.
+            // Also plays when every target blocked or was None material.
             if (!playedHitSound)
             {
                 SoundPlayer.Play(hitNothing, 1, 0);
