@@ -23,14 +23,15 @@ namespace UnityEngine
         Collide
     }
 
-    public abstract class Collider : Component
+    /// <summary>A collider of no shape the stand-in knows, such as a mesh: a point.</summary>
+    public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger;
         public Vector3 center;
 
         /// <summary>Half extents of the shape before the transform's scale and rotation.</summary>
-        internal abstract Vector3 LocalHalfExtents { get; }
+        internal virtual Vector3 LocalHalfExtents => Vector3.zero;
 
         internal Vector3 Center => transform.TransformPoint(center);
 
