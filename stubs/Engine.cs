@@ -41,7 +41,6 @@ namespace Stubs
         public static void Frame(float deltaTime = 0.02f)
         {
             FrameCount++;
-            Time.unscaledDeltaTime = deltaTime;
             Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -532,7 +531,7 @@ namespace Stubs
             axes.Clear();
             FrameCount = 0;
             fixedAccumulator = 0;
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.deltaTime = Time.unscaledTime = 0;
             Time.timeScale = 1;
             Time.fixedDeltaTime = 0.02f;
             PlayerPrefs.values.Clear();

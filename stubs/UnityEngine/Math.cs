@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new(0, 0);
-        public static Vector2 one => new(1, 1);
 
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
@@ -62,7 +61,6 @@ namespace UnityEngine
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b)
             => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -189,7 +187,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color black => new(0, 0, 0);
-        public static Color white => new(1, 1, 1);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -225,7 +222,6 @@ namespace UnityEngine
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Log(float f) => MathF.Log(f);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0, 1);
@@ -248,8 +244,5 @@ namespace UnityEngine
         /// <summary>The upper bound is excluded, as in Unity's integer overload.</summary>
         public static int Range(int minInclusive, int maxExclusive)
             => maxExclusive > minInclusive ? generator.Next(minInclusive, maxExclusive) : minInclusive;
-
-        public static float Range(float minInclusive, float maxInclusive)
-            => minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
     }
 }
