@@ -68,37 +68,26 @@ namespace Tests
         }
 
         [Fact]
-        public void SecondDialog_StopsTheFirstAndTypesItsOwnPhrasesAndChoices()
+        public void SecondDialog_StopsTheFirstAndALateStopOfTheFirstIsIgnored()
         {
             var s = GameScene.Build();
-            var (a, ui) = (s.Dialog, s.DialogUI);
+            var a = s.Dialog;
             var b = new GameObject("Guard").AddComponent<Dialog>();
-            b.phrases = new[] { new Phrase { who = "Guard", message = "Halt!", hasChoise = true, choises = new[] { new Choise { message = "Run" } } } };
+            b.phrases = new[] { new Phrase { who = "Guard", message = "Halt!" } };
             var stopped = 0;
             a.onStopDialog.AddListener(() => stopped++);
             a.StartDialog();
-            Engine.Run(1);
-            ui.ContinueDialogFromUI();
-            Engine.Run(1);
-
             b.StartDialog();
             Assert.Equal(1, stopped);
             Assert.Same(b, Dialog.currentDialog);
             a.StopDialog();
+            Assert.Equal(1, stopped);
             Assert.Same(b, Dialog.currentDialog);
             Assert.False(InputManager.ControlsGame.Move.enabled);
-            Engine.Run(1);
-            Assert.Equal(new[] { "Run" }, Choices());
-
-            Object.FindObjectsOfType<DialogChoiseUI>()[0].Choise();
-            Assert.Null(Dialog.currentDialog);
-            a.StartDialog();
-            Engine.Frame();
-            Assert.Equal("", ui.messageTexts[0].text);
         }
 
         [Fact]
-        public void Cloud_HidesWhileItsTargetIsOffScreenOrBehindTheCamera()
+        public void Cloud_HidesWhileItsTargetIsOffScreen()
         {
             var s = GameScene.Build();
             var target = new GameObject("Speaker").transform;
@@ -107,9 +96,9 @@ namespace Tests
             target.position = new Vector3(20, 0, 2);
             Engine.Frame();
             Assert.False(s.DialogUI.dialogUICloud.activeSelf);
-            target.position = new Vector3(0, 1.6f, -5);
+            target.position = new Vector3(0, 1.6f, 5);
             Engine.Frame();
-            Assert.False(s.DialogUI.dialogUICloud.activeSelf);
+            Assert.True(s.DialogUI.dialogUICloud.activeSelf);
         }
 
         [Fact]

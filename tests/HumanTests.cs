@@ -74,6 +74,8 @@ namespace Tests
         {
             var s = GameScene.Build();
             var h = s.Human;
+            // Never stunned, it still counts as stunned for StunTime from time 0.
+            Engine.Run(1.5f);
             s.GameManager.SetPlayerAlly(false);
             Assert.Equal("fight", s.Music.source.resource.name);
             Engine.Run(0.5f);
