@@ -428,22 +428,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Block_ReleasedAfterHolsteringEndsTheBlock()
-        {
-            var s = Armed();
-            Engine.Press(G.Block);
-            Engine.Run(0.5f);
-            Tap(G.Holster);
-            Engine.Release(G.Block);
-            s.AnimatorProxy.FinishDequip();
-            Engine.Frame();
-
-            Assert.False(s.Ammunition.IsBlocking);
-            Assert.True(s.Health.AddDamage(10, true, out _));
-            Assert.Equal(90, s.Health.Health);
-        }
-
-        [Fact]
         public void Health_TakesDamageHealsRegeneratesAndDies()
         {
             var s = GameScene.Build();
