@@ -64,7 +64,7 @@ public class LibraryTests
         Assert.Equal(0, capsule.OverlapColliderNonAlloc(hits, 1));
         probe.transform.rotation = Quaternion.Euler(0, 90, 0);
         Assert.False(box.CheckCollider(1));
-        Assert.Throws<NotSupportedException>(() => ((Collider)null).OverlapColliderNonAlloc(hits));
+        Assert.Throws<NotSupportedException>(() => probe.AddComponent<Collider>().OverlapColliderNonAlloc(hits));
     }
 
     [Fact]
