@@ -80,7 +80,7 @@ public class CopyTransform : MonoBehaviour
             }
             else
             {
-                Target.rotation *= RotationOffset;
+                Target.rotation = RotationOffset * Target.rotation;
             }
         }
         if (Position)

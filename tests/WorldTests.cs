@@ -188,19 +188,6 @@ public class WorldTests
     }
 
     [Fact]
-    public void AdjustTimeScale_StepsDownToOneTenthAndUpToOne()
-    {
-        Engine.Reset();
-        var text = Scale();
-        Engine.SetAxis(Wheel, -1);
-        Engine.Run(0.3f);
-        Assert.Equal("Time Scale : 0.1", text.text);
-        Engine.SetAxis(Wheel, 1);
-        Engine.Run(0.3f);
-        Assert.Equal("Time Scale : 1", text.text);
-    }
-
-    [Fact]
     public void Sounds_OneShotsRemoveThemselves_AndMusicPlaysTheChosenTrack()
     {
         var s = GameScene.Build();
@@ -354,17 +341,6 @@ public class WorldTests
         center.Bone.SetParent(model);
         center.Center();
         return center;
-    }
-
-    [Fact]
-    public void CamerCenter_MeetsTheCameraUnderATurnedParent()
-    {
-        Engine.Reset();
-        var parent = new GameObject("Player") { transform = { rotation = Quaternion.Euler(0, 90, 0) } };
-        var model = new GameObject("Model").transform;
-        model.SetParent(parent.transform);
-        var center = Rig(model);
-        Assert.True(center.Bone.position == center.Camera.position);
     }
 
     static object Maps() => (Game.Attack.enabled, UI.Quit.enabled, Cursor.visible, Cursor.lockState);

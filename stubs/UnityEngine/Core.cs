@@ -111,7 +111,7 @@ namespace UnityEngine
         Material[] shared = Array.Empty<Material>();
         bool instanced;
 
-        public bool enabled { get; set; } = true;
+        public bool enabled = true;
 
         public Material sharedMaterial
         {

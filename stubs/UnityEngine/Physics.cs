@@ -26,7 +26,7 @@ namespace UnityEngine
     /// <summary>A collider of no shape the stand-in knows, such as a mesh: a point.</summary>
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
+        public bool enabled = true;
         public bool isTrigger;
         public Vector3 center;
 
