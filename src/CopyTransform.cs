@@ -80,6 +80,8 @@ public class CopyTransform : MonoBehaviour
             }
             else
             {
+                // A world offset is applied before the copied rotation, so it turns about the
+                // world axes.
                 Target.rotation = RotationOffset * Target.rotation;
             }
         }

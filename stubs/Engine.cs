@@ -30,7 +30,7 @@ namespace Stubs
         internal static readonly Dictionary<string, float> axes = new();
 
         /// <summary>Frames run since the last reset.</summary>
-        public static int FrameCount { get; private set; }
+        static int frameCount;
 
         #region Frame loop
 
@@ -40,7 +40,7 @@ namespace Stubs
         /// </summary>
         public static void Frame(float deltaTime = 0.02f)
         {
-            FrameCount++;
+            frameCount++;
             Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -178,7 +178,7 @@ namespace Stubs
                 coroutines.Remove(coroutine);
                 return;
             }
-            coroutine.resumeFrame = FrameCount + 1;
+            coroutine.resumeFrame = frameCount + 1;
             coroutine.resumeTime = coroutine.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
         }
 
@@ -188,7 +188,7 @@ namespace Stubs
             {
                 if (coroutine.owner == null)
                     coroutines.Remove(coroutine);
-                else if (coroutine.resumeFrame <= FrameCount && coroutine.resumeTime <= Time.time)
+                else if (coroutine.resumeFrame <= frameCount && coroutine.resumeTime <= Time.time)
                     Step(coroutine);
             }
         }
@@ -529,7 +529,7 @@ namespace Stubs
             }
             touchedActions.Clear();
             axes.Clear();
-            FrameCount = 0;
+            frameCount = 0;
             fixedAccumulator = 0;
             Time.time = Time.deltaTime = Time.unscaledTime = 0;
             Time.timeScale = 1;
