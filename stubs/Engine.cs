@@ -277,15 +277,7 @@ namespace Stubs
         internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject source = original switch { GameObject g => g, Component c => c.gameObject, _ => null };
-            if (source == null)
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return (T)copy;
-            }
-
+            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var root = CloneObject(source, map);
             root.name = source.name + "(Clone)";
             root.transform.SetParent(parent, false);
