@@ -27,7 +27,7 @@ public class AdjustTimeScale : MonoBehaviour
         }
         else if (Input.GetAxis("Mouse ScrollWheel") < 0f)
         {
-            if (Time.timeScale >= 0.2f)
+            if (Time.timeScale >= 0.15f)
             {
                 Time.timeScale -= 0.1f;
             }

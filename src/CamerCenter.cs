@@ -22,7 +22,7 @@ public class CamerCenter : MonoBehaviour
         // Разница между целью и кошкой
         Vector3 difference = Camera.position - Bone.position;
 
-        Model.localPosition = difference;
+        Model.position += difference;
 
         Debug.Log($"Объект Bone смещён. Теперь мировые координаты Bone: {Bone.position}, Camera: {Camera.position}");
     }

@@ -84,6 +84,15 @@ namespace Tests
             Assert.Equal(1, stopped);
             Assert.Same(b, Dialog.currentDialog);
             Assert.False(InputManager.ControlsGame.Move.enabled);
+
+            // The next dialog types from its first letter, not from where this one ended.
+            Engine.Run(0.5f);
+            Assert.Equal("Halt!", s.DialogUI.messageTexts[0].text);
+            b.ContinueDialog();
+            Engine.Frame();
+            a.StartDialog();
+            Engine.Frame();
+            Assert.Equal("", s.DialogUI.messageTexts[0].text);
         }
 
         [Fact]
@@ -99,6 +108,10 @@ namespace Tests
             target.position = new Vector3(0, 1.6f, 5);
             Engine.Frame();
             Assert.True(s.DialogUI.dialogUICloud.activeSelf);
+            // Behind the camera is off screen too.
+            target.position = new Vector3(0, 1.6f, -5);
+            Engine.Frame();
+            Assert.False(s.DialogUI.dialogUICloud.activeSelf);
         }
 
         [Fact]

@@ -425,6 +425,14 @@ namespace Tests
             Assert.True(s.Ammunition.IsBlocking);
             Assert.True(s.Health.AddDamage(10, true, out parried));
             Assert.Equal(90, s.Health.Health);
+
+            // Holstered while blocking: the release still ends the block.
+            s.AnimatorProxy.FinishAttack();
+            Tap(G.Holster);
+            s.AnimatorProxy.FinishDequip();
+            Engine.Release(G.Block);
+            Assert.False(s.Ammunition.IsBlocking);
+            Assert.True(s.Health.AddDamage(10, true, out parried));
         }
 
         [Fact]

@@ -178,6 +178,9 @@ namespace Tests
             Engine.SetAxis(Wheel, -1);
             Engine.Frame();
             Assert.Equal((0.9f, 0.018f, "Time Scale : 0.9"), (MathF.Round(Time.timeScale, 4), MathF.Round(Time.fixedDeltaTime, 4), text.text));
+            // Ten notches down in all reach 0.1 and stay there.
+            Engine.Run(0.18f);
+            Assert.Equal((0.1f, "Time Scale : 0.1"), (MathF.Round(Time.timeScale, 4), text.text));
         }
 
         static TextMeshProUGUI Scale()
@@ -306,6 +309,12 @@ namespace Tests
             Assert.True(offset.transform.position == new Vector3(1, 2, 4));
             Assert.Equal(0, Count("Spark"));
             var center = Rig(At("Model", 5).transform);
+            Assert.True(center.Bone.position == center.Camera.position);
+            // Under a turned parent, too.
+            var turned = At("Model", 5).transform;
+            turned.SetParent(At("Player", 0, 0).transform);
+            turned.parent.rotation = Quaternion.Euler(0, 90, 0);
+            center = Rig(turned);
             Assert.True(center.Bone.position == center.Camera.position);
             var test = new GameObject("Test").AddComponent<TestAnimation>();
             test.anim = test.gameObject.AddComponent<Animator>();

@@ -199,9 +199,9 @@ namespace Obnerel.Gameplay
 
         public void Block(bool value)
         {
-            // Allowed while equipped or during an attack. Both pressing and releasing reset
-            // blockActivatedTime.
-            if (IsBlocking == value || (AmmunitionState != AmmunitionState.Equipped && !IsAttacking))
+            // Pressing is allowed while equipped or during an attack; releasing always goes
+            // through. Both pressing and releasing reset blockActivatedTime.
+            if (IsBlocking == value || (value && AmmunitionState != AmmunitionState.Equipped && !IsAttacking))
                 return;
 
             blockActivatedTime = Time.time;

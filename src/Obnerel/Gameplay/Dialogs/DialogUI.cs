@@ -33,7 +33,11 @@ namespace Obnerel.Gameplay.Dialogs
             dialogUI.SetActive(active);
 
             if (!active)
+            {
+                // Forgotten between dialogs, so the next dialog types from its first letter.
+                cachedPhrase = -1;
                 return;
+            }
 
             var phrase = d.GetCurrentPhrase();
             if (phrase == null)
@@ -170,9 +174,10 @@ namespace Obnerel.Gameplay.Dialogs
                 cam = Camera.main;
 
             // Получаем позицию цели в координатах камеры
-            Vector2 viewportPosition = cam.WorldToViewportPoint(target.position);
+            Vector3 viewportPosition = cam.WorldToViewportPoint(target.position);
 
-            if (viewportPosition.x < 0f || viewportPosition.x > 1f || 
+            // A point behind the camera (z < 0) is off screen too.
+            if (viewportPosition.z < 0f || viewportPosition.x < 0f || viewportPosition.x > 1f || 
                 viewportPosition.y < 0f || viewportPosition.y > 1f)
             {
                 dialogUICloud.SetActive(false);
