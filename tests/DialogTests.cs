@@ -78,6 +78,7 @@ namespace Tests
             a.onStopDialog.AddListener(() => stopped++);
             a.StartDialog();
             b.StartDialog();
+            Assert.False(s.PhraseCamera.gameObject.activeSelf);
             Assert.Equal(1, stopped);
             Assert.Same(b, Dialog.currentDialog);
             a.StopDialog();
@@ -93,6 +94,29 @@ namespace Tests
             a.StartDialog();
             Engine.Frame();
             Assert.Equal("", s.DialogUI.messageTexts[0].text);
+            // Replaced within a frame, at the same index.
+            Engine.Run(0.5f);
+            b.StartDialog();
+            Engine.Frame();
+            Assert.Equal("", s.DialogUI.messageTexts[0].text);
+
+            // The buttons of a stopped dialog go with it.
+            a.StartDialog();
+            a.ContinueDialog();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "Yes", "No" }, Choices());
+            a.StopDialog();
+            Engine.Frame();
+            b.phrases[0].hasChoise = true;
+            b.phrases[0].choises = new[] { new Choise { message = "Obey" } };
+            b.StartDialog();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "Obey" }, Choices());
+
+            // Destroyed mid-dialog, input goes back to the game.
+            Object.Destroy(b.gameObject);
+            Engine.Frame();
+            Assert.True(InputManager.ControlsGame.Move.enabled);
         }
 
         [Fact]

@@ -407,6 +407,7 @@ namespace Tests
         public void Block_ParriesInsideParryTimeThenOnlyBlocksAndNotWhileAttacking()
         {
             var s = Armed();
+            var anims = s.Animator.Anims = new[] { s.Animator.Anims[0], new GameObject("Second").AddComponent<Animator>() };
             Engine.Press(G.Block);
             Engine.Run(0.06f);
             Assert.False(s.Health.AddDamage(10, true, out var parried));
@@ -418,13 +419,22 @@ namespace Tests
             Assert.False(parried);
             Assert.Equal("block", GameScene.Sounds());
             Assert.Equal(100, s.Health.Health);
+            // Every animator gets the same block pose.
+            for (var i = 0; i < 8; i++)
+            {
+                s.Health.AddDamage(10, true, out _);
+                Assert.Equal(anims[0].GetFloat("Block"), anims[1].GetFloat("Block"));
+            }
+            // Unblockable damage goes through a block.
+            Assert.True(s.Health.AddDamage(10, false, out parried));
+            Assert.Equal(90, s.Health.Health);
 
             Engine.Release(G.Block);
             Tap(G.Attack);
             Engine.Press(G.Block);
             Assert.True(s.Ammunition.IsBlocking);
             Assert.True(s.Health.AddDamage(10, true, out parried));
-            Assert.Equal(90, s.Health.Health);
+            Assert.Equal(80, s.Health.Health);
 
             // Holstered while blocking: the release still ends the block.
             s.AnimatorProxy.FinishAttack();

@@ -170,10 +170,11 @@ namespace Obnerel.Gameplay
 
         public void StartBlock()
         {
+            // One index for all animators, so they stay in step.
+            RandomizeBlockIndex();
+            cachedBlocking = lastBlockIndex;
             foreach (var anim in Anims)
             {
-                RandomizeBlockIndex();
-                cachedBlocking = lastBlockIndex;
                 anim.SetFloat(BlockHash, cachedBlocking);
                 // Triggers are named Block1 or Block2.
                 anim.SetTrigger("Block" + lastBlockIndex);

@@ -63,8 +63,9 @@ namespace Obnerel.Gameplay
         public bool AddDamage(float damage, bool canBlock, out bool parried)
         {
             parried = false;
-            // Blocked or parried hits leave health unchanged and return false.
-            if (abillityAmmunition.AddDamageBlock(out parried)) return false;
+            // Blocked or parried hits leave health unchanged and return false; unblockable ones
+            // are never blocked.
+            if (canBlock && abillityAmmunition.AddDamageBlock(out parried)) return false;
 
             Health = Mathf.Clamp(Health - damage, MinHealth, MaxHealth);
             OnHurt?.Invoke();

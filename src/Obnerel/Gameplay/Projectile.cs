@@ -167,6 +167,8 @@ namespace Obnerel.Gameplay
         {
             // Restores collisions between the owners and this collider.
             UpdateIgnoreOwner(false);
+            // Stops the pending Lifecycle delays when destroyed from outside, e.g. on unload.
+            LifecycleToken?.Cancel();
         }
     }
 }

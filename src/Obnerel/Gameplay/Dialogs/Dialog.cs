@@ -103,6 +103,10 @@ namespace Obnerel.Gameplay.Dialogs
             if (currentDialog != this)
                 return;
 
+            // A dialog stopped early turns off the camera of the phrase it is on.
+            if (GetCurrentPhrase() != null && GetCurrentPhrase().OverrideCamera)
+                GetCurrentPhrase().cameraOverrided.gameObject.SetActive(false);
+
             InputManager.SwitchGame();
 
             currentDialog = null;
@@ -111,7 +115,10 @@ namespace Obnerel.Gameplay.Dialogs
         protected virtual void OnDestroy()
         {
             if (currentDialog == this)
+            {
                 currentDialog = null;
+                InputManager.SwitchGame();
+            }
         }
         /// <summary>
         /// Возвращает текущую фразу

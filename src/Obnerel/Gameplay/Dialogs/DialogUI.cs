@@ -23,6 +23,7 @@ namespace Obnerel.Gameplay.Dialogs
         public Transform choiseRoot;
 
         protected int cachedPhrase = -1;
+        protected Dialog cachedDialog;
         protected float currentChar;
         protected List<DialogChoiseUI> choises = new List<DialogChoiseUI>();
 
@@ -43,12 +44,14 @@ namespace Obnerel.Gameplay.Dialogs
             if (phrase == null)
                 return;
 
-            // A new phrase index restarts the typing from zero; same index keeps the progress
-            // across frames.
-            if (cachedPhrase != d.currentPhrase)
+            // A new phrase index or dialog restarts the typing from zero and drops the buttons
+            // left over; same index keeps the progress across frames.
+            if (cachedPhrase != d.currentPhrase || cachedDialog != d)
             {
                 cachedPhrase = d.currentPhrase;
+                cachedDialog = d;
                 currentChar = 0;
+                ClearChoises();
             }
 
             dialogUIDefault.SetActive(phrase.cloudPoint == null);
